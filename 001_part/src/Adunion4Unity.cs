@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 
 
@@ -50,6 +49,10 @@ public class Adunion4Unity
         {
             if (mAndroidGameApiClass == null)
                 mAndroidGameApiClass = new AndroidJavaClass(AdndroidGameApiPackageName);
+            if (mAndroidAdClass == null)
+                mAndroidAdClass = new AndroidJavaClass(AdndroidAdPackageName);
+            if (mAndroidPayClass == null)
+                mAndroidPayClass = new AndroidJavaClass(AndroidPayClassName);
             if (mActivity == null)
             {
                 // The using block disposes the UnityPlayer class handle; the activity reference
@@ -76,14 +79,24 @@ public class Adunion4Unity
 
     private void SetHandleName(string name)
     {
-
+        if (mAndroidAdClass != null)
+            mAndroidAdClass.CallStatic("setHandleName", name);
     }
     public void ShowBanner(string position)
-    { }
+    {
+        if (mAndroidAdClass != null)
+            mAndroidAdClass.CallStatic("showBanner", position);
+    }
     public void CloseBanner()
-    { }
+    {
+        if (mAndroidAdClass != null)
+            mAndroidAdClass.CallStatic("closeBanner");
+    }
     public void FbShare()
-    { }
+    {
+        if (mAndroidGameApiClass != null)
+            mAndroidGameApiClass.CallStatic("share");
+    }
     public void SetAdFree()
     {
         Debug.Log("+++ Ads is free now");
@@ -91,8 +104,8 @@ public class Adunion4Unity
     }
 
     /// <summary>
-    /// Returns early when the ad-free flag saved after a purchase is set; otherwise nothing is done
-    /// yet.
+    /// Returns early when the ad-free flag saved after a purchase is set; otherwise the ad SDK shows
+    /// the ad.
     /// </summary>
     public void AndroidFullAd(string type)
     {
@@ -101,6 +114,8 @@ public class Adunion4Unity
             Debug.Log("+++ FullAd: " + type + " is Free");
             return;
         }
+        if (mAndroidAdClass != null)
+            mAndroidAdClass.CallStatic("showFullAd", type);
     }
     public void ShowFullScreenAd(string type)
     {
@@ -109,23 +124,32 @@ public class Adunion4Unity
 
     public void ShowVideoAd(string type)
     {
+        if (mAndroidAdClass != null)
+            mAndroidAdClass.CallStatic("showVideoAd", type);
     }
 
 
     public void ExitGame()
-    { }
+    {
+        if (mAndroidGameApiClass != null)
+            mAndroidGameApiClass.CallStatic("exitGame");
+    }
 
     public void Pay(int payid)
     {
-
+        if (mAndroidPayClass != null)
+            mAndroidPayClass.CallStatic("pay", payid);
     }
 
     public void Pay(int payid, string payStr)
-    { }
+    {
+        if (mAndroidPayClass != null)
+            mAndroidPayClass.CallStatic("pay", payid, payStr);
+    }
 
     public void ShowToast(string s)
     {
-        
+        Toast(s);
     }
     /// <summary>
     /// Seconds since 1970-01-01 by local clock, not UTC, so the value shifts with time zone; e.g.
@@ -141,6 +165,8 @@ public class Adunion4Unity
 
     public void Toast(string msg)
     {
+        if (mAndroidGameApiClass != null)
+            mAndroidGameApiClass.CallStatic("showToast", msg);
     }
 
     public void ShowVideoRewardDlg(int gold)
@@ -150,14 +176,23 @@ public class Adunion4Unity
     }
     public void ShowVideoIcon(string imgName, string position, int x, int y, int w, int h, bool animation)
     {
+        curIconName = imgName;
+        isShowVideoIcon = true;
+        if (mAndroidAdClass != null)
+            mAndroidAdClass.CallStatic("showVideoIcon", imgName, position, x, y, w, h, animation);
     }
 
     public void HiddenVideoIcon()
     {
+        isShowVideoIcon = false;
+        if (mAndroidAdClass != null)
+            mAndroidAdClass.CallStatic("hideVideoIcon");
     }
     public bool CheckInVideoIconArea()
     {
-        return false;
+        if (!isShowVideoIcon || mAndroidAdClass == null)
+            return false;
+        return mAndroidAdClass.CallStatic<bool>("checkInVideoIconArea");
     }
     AndroidJavaClass mAndroidGameApiClass = null;
     public string curIconName = "";
@@ -165,7 +200,9 @@ public class Adunion4Unity
 
     public bool IsVideoReadyPlay()
     {
-        return false;
+        if (mAndroidAdClass == null)
+            return false;
+        return mAndroidAdClass.CallStatic<bool>("isVideoReady");
     }
 
     /// <summary>
@@ -179,6 +216,8 @@ public class Adunion4Unity
     }
     public float GetBannerHeight()
     {
-        return 0f;
+        if (mAndroidAdClass == null)
+            return 0f;
+        return mAndroidAdClass.CallStatic<float>("getBannerHeight");
     }
 }
