@@ -3,12 +3,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Acme.Utils;
-using UnityEngine.Networking;
 using System.Text.RegularExpressions;
 using System.Globalization;
 using System;
 using System.Security.Cryptography;
-using UnityEngine.Analytics;
 
 namespace Acme.Market
 {

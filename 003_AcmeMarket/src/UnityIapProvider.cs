@@ -2,6 +2,7 @@ using Acme;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Acme.Analytics;
+using Acme.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +11,7 @@ using System.Globalization;
 
 namespace Acme.Market
 {
-    public class UnityIapProvider : IStoreListener, IMarketProvider
+    public class UnityIapProvider : IStoreListener, IMarketProvider, IStoreProvider, IValidationProvider
     {
         private IStoreController _storeController;
         private IExtensionProvider _storeExtensionProvider;
@@ -218,6 +219,34 @@ namespace Acme.Market
             {
                 onFail();
             }
+        }
+
+        public void Buy(MarketUid uid)
+        {
+            Buy(uid, null);
+        }
+
+        public bool CanBuy(MarketUid uid)
+        {
+            if (!IsInitialized) return false;
+            var product = _storeController.products.WithID(uid.PlatformUid);
+            return product != null && product.availableToPurchase;
+        }
+
+        public void CompleteProduct(Product product)
+        {
+            _storeController.ConfirmPendingPurchase(product);
+        }
+
+        public ProductMetadata GetMetaData(MarketUid uid)
+        {
+            return _storeController.products.WithStoreSpecificID(uid.PlatformUid).metadata;
+        }
+
+        public SubscriptionInfo GetSubscriptionData(MarketUid uid, out Product product)
+        {
+            product = IsInitialized ? _storeController.products.WithID(uid.PlatformUid) : null;
+            return product != null && product.hasReceipt ? new SubscriptionInfo() : null;
         }
 
         public void Subscribe(MarketUid uid)

@@ -1,3 +1,4 @@
+using Installers;
 using UnityEngine;
 using Zenject;
 
@@ -13,6 +14,7 @@ namespace Host
         {
             Player.UnloadScene();
             var context = new GameObject("SceneContext").AddComponent<SceneContext>();
+            context.Installers.Add(Prefab.Instantiate<MarketInstaller>());
             context.Run();
             return context;
         }
