@@ -14,7 +14,9 @@ namespace Host
         {
             Player.UnloadScene();
             var context = new GameObject("SceneContext").AddComponent<SceneContext>();
+            context.ScriptableObjectInstallers.Add(Resources.Load<LocalPushSettingsInstaller>("LocalPushSettings"));
             context.Installers.Add(Prefab.Instantiate<MarketInstaller>());
+            context.Installers.Add(Prefab.Instantiate<PushInstaller>());
             context.Run();
             return context;
         }

@@ -41,6 +41,7 @@ namespace Zenject
             if (!_bindings.TryGetValue(contract, out var binding))
                 throw new InvalidOperationException($"Unable to resolve '{contract.FullName}': it is not bound");
             if (binding.Instance != null) return binding.Instance;
+            if (binding.Getter != null) return binding.Getter(this);
             if (!binding.Single) return Instantiate(binding.Concrete);
             if (!_singles.TryGetValue(binding.Concrete, out var single))
                 _singles[binding.Concrete] = single = Instantiate(binding.Concrete);
@@ -76,6 +77,7 @@ namespace Zenject
         {
             internal readonly Type Concrete;
             internal object Instance;
+            internal Func<DiContainer, object> Getter;
             internal bool Single;
             internal bool IsNonLazy;
 
@@ -84,6 +86,12 @@ namespace Zenject
             public Binding FromInstance(object instance)
             {
                 Instance = instance;
+                return this;
+            }
+
+            public Binding FromResolveGetter<TObj>(Func<TObj, object> getter)
+            {
+                Getter = container => getter(container.Resolve<TObj>());
                 return this;
             }
 

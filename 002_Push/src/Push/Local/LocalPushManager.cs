@@ -41,8 +41,8 @@ namespace Push.Local
         }
         
         /// <summary>
-        /// Schedules only when the current hour is inside the window, and sends an empty title and
-        /// message.
+        /// Schedules only when the current hour is inside the window, with the product name and the
+        /// drawn index's text.
         /// </summary>
         public void CreateRandomPushInHour(int id, int hour)
         {
@@ -52,8 +52,8 @@ namespace Push.Local
                 var pushIndex = random.Next(_settings.PushCount);
             
                 _controller.SendPushInHour(id,
-                    string.Empty,
-                    string.Empty,
+                    Application.productName,
+                    _localizationManager.Get("LocalPush", pushIndex.ToString()),
                     hour);
             }
         }

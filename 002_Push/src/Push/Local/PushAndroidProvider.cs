@@ -19,18 +19,22 @@ namespace Push.Local
             _listener = listener.AddComponent<LocalPushListener>();
             _listener.OnLocalPushClicked = onLocal;
             _listener.OnFirebasePushClicked = onFirebase;
+            _bridge = new EditorBridge();
         }
 
         public void SendPush(int id, string title, string message, long startDelay, long repeatDelay, int repeatCount)
         {
+            _bridge.Invoke("StartPush", id, startDelay, repeatDelay, repeatCount, title, message);
         }
 
         public void CancelPush(int id)
         {
+            _bridge.Invoke("StopPush", id);
         }
 
         public void CancelAllPush()
         {
+            _bridge.Invoke("StopAllPush");
         }
     }
 }

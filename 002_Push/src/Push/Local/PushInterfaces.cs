@@ -1,0 +1,20 @@
+namespace Push.Local
+{
+    public enum LocalPushIDs { }
+
+    public interface IPushProvider
+    {
+        void SendPush(int id, string title, string message, long startDelay, long repeatDelay, int repeatCount);
+        void CancelPush(int id);
+        void CancelAllPush();
+    }
+
+    public interface IPushController
+    {
+        void SendPush(int id, string title, string message, long delay);
+        void SendRepeatPush(int id, string title, string message, long startDelay, long repeatDelay, int repeatCount);
+        void SendPushInHour(int id, string title, string message, int hour);
+        void CancelPush(int id);
+        void CancelAllPush();
+    }
+}
