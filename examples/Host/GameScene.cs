@@ -17,6 +17,8 @@ namespace Host
             context.ScriptableObjectInstallers.Add(Resources.Load<LocalPushSettingsInstaller>("LocalPushSettings"));
             context.Installers.Add(Prefab.Instantiate<MarketInstaller>());
             context.Installers.Add(Prefab.Instantiate<PushInstaller>());
+            context.Installers.Add(Prefab.Instantiate<DropContainersInstaller>(6));
+            context.Installers.Add(Prefab.Instantiate<ItemsPurchase.ItemsPurchaseInstaller>());
             context.Run();
             return context;
         }

@@ -62,6 +62,10 @@ namespace UnityEngine
         public Vector3 position { get; set; }
         public Transform parent { get; private set; }
 
+        /// <summary>The descendant at the path of child names ("a/b").</summary>
+        public Transform Find(string path) =>
+            path.Split('/').Aggregate(this, (found, name) => found?.Children.FirstOrDefault(c => c.gameObject.name == name));
+
         public void SetParent(Transform value)
         {
             parent?.Children.Remove(this);

@@ -9,12 +9,12 @@ using UnityEngine;
 
 namespace Zenject
 {
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Method)]
     public class InjectAttribute : Attribute { }
 
     public class DiContainer
     {
-        private readonly Dictionary<Type, Binding> _bindings = new Dictionary<Type, Binding>();
+        private readonly Dictionary<Type, List<Binding>> _bindings = new Dictionary<Type, List<Binding>>();
         private readonly Dictionary<Type, object> _singles = new Dictionary<Type, object>();
         private readonly List<Binding> _all = new List<Binding>();
 
@@ -29,17 +29,34 @@ namespace Zenject
         private Binding Bind(Type concrete, IEnumerable<Type> contracts)
         {
             var binding = new Binding(concrete);
-            foreach (var contract in contracts) _bindings[contract] = binding;
+            foreach (var contract in contracts)
+            {
+                if (!_bindings.TryGetValue(contract, out var list)) _bindings[contract] = list = new List<Binding>();
+                list.Add(binding);
+            }
             _all.Add(binding);
             return binding;
         }
 
         public T Resolve<T>() => (T)Resolve(typeof(T));
 
+        /// <summary>One binding's instance; a List of a contract gets the instances of all its bindings.</summary>
         public object Resolve(Type contract)
         {
-            if (!_bindings.TryGetValue(contract, out var binding))
+            if (contract.IsGenericType && contract.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var list = (System.Collections.IList)Activator.CreateInstance(contract);
+                var element = contract.GetGenericArguments()[0];
+                foreach (var each in _bindings.TryGetValue(element, out var all) ? all : new List<Binding>()) list.Add(Get(each));
+                return list;
+            }
+            if (!_bindings.TryGetValue(contract, out var bindings))
                 throw new InvalidOperationException($"Unable to resolve '{contract.FullName}': it is not bound");
+            return Get(bindings[0]);
+        }
+
+        private object Get(Binding binding)
+        {
             if (binding.Instance != null) return binding.Instance;
             if (binding.Getter != null) return binding.Getter(this);
             if (!binding.Single) return Instantiate(binding.Concrete);
@@ -64,6 +81,9 @@ namespace Zenject
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (field.IsDefined(typeof(InjectAttribute)))
                         field.SetValue(instance, Resolve(field.FieldType));
+            foreach (var method in instance.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                if (method.IsDefined(typeof(InjectAttribute)))
+                    method.Invoke(instance, method.GetParameters().Select(p => Resolve(p.ParameterType)).ToArray());
         }
 
         /// <summary>Injects the bound instances, then builds every NonLazy binding.</summary>

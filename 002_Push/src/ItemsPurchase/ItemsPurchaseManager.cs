@@ -19,7 +19,6 @@ using Survival.Models;
 using Survival.Scales;
 using Survival.Scales.DataBase;
 using Survival.Scales.Interfaces;
-using Things.Controllers;
 using Things.Models;
 using UnityEngine;
 
