@@ -19,6 +19,7 @@ namespace Tests
         {
             PlayerPrefs.DeleteAll();
             obey.quiet.PayApi.SetPaid(false);
+            obey.quiet.ShowApi.SetWatched(true);
             UnityEngine.Purchasing.UnityPurchasing.SetPaid();
             Application.logMessageReceived += OnLog;
             Scene = GameScene.Load();

@@ -22,17 +22,21 @@ namespace com.unity3d.player
 
 namespace obey.quiet
 {
-    /// <summary>The ad SDK. A rewarded video is always watched to the end: it answers "1".</summary>
+    /// <summary>The ad SDK. A rewarded video answers "1", watched, unless a test's own call set it skipped ("0").</summary>
     public static class ShowApi
     {
         private static string _handleName = "AdVedioCallBack";
+        private static bool _watched = true;
+
+        /// <summary>For tests only: the next videos are watched (true) or skipped (false).</summary>
+        public static void SetWatched(bool watched) => _watched = watched;
 
         public static void setHandleName(string name) => _handleName = name;
         public static void showBanner(string position) { }
         public static void closeBanner() { }
         public static float getBannerHeight() => 0f;
         public static void showFullAd(string type) { }
-        public static void showVideoAd(string type) => com.unity3d.player.UnityPlayer.UnitySendMessage(_handleName, "handleResult", "1");
+        public static void showVideoAd(string type) => com.unity3d.player.UnityPlayer.UnitySendMessage(_handleName, "handleResult", _watched ? "1" : "0");
         public static void showVideoIcon(string imgName, string position, int x, int y, int w, int h, bool animation) { }
         public static void hideVideoIcon() { }
         public static bool checkInVideoIconArea() => false;

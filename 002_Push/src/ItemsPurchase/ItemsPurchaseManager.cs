@@ -298,7 +298,7 @@ namespace ItemsPurchase
             CheckSpace(()=> { });
         }
         /// <summary>
-        /// The price shown is the _cost from the most recent OnTryRemove.
+        /// The price shown is the _cost from the most recent request.
         /// </summary>
         private void StartItemPurchaseWindow(List<Ingredient> items, bool forStatus)
         {
@@ -412,7 +412,19 @@ namespace ItemsPurchase
                 onEnough();
             else
             {
-                OpenWindowItemPurchase(false);
+                _cost = cost;
+                _deltas = new[] { _deltaH, _deltaT };
+                _iData = new IngredientData
+                {
+                    Ingredients = new[]
+                    {
+                        new Ingredient { Item = _itemsDb.Get("QuestCanned"), Thing = _itemsDb.Get("QuestCanned").Uid },
+                        new Ingredient { Item = _itemsDb.Get("QuestBottle"), Thing = _itemsDb.Get("QuestBottle").Uid }
+                    },
+                    OnEnough = onEnough,
+                    Placement = _placement
+                };
+                OpenWindowItemPurchase(true);
             }
         }
 
