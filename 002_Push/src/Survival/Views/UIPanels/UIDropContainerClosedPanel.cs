@@ -6,24 +6,12 @@ using UnityEngine.UI;
 namespace Survival.Views.UIPanels
 {
     /// <summary>The locked box's panel: name, icon, and the video and lockpick buttons that open it.</summary>
-    public class UIDropContainerClosedPanel : MonoBehaviour
+    public class UIDropContainerClosedPanel : UIBackpackPanel
     {
         [SerializeField] private Text _name;
         [SerializeField] private Image _icon;
         [SerializeField] private UISimpleButton _video;
         [SerializeField] private UISimpleButton _lockpick;
-
-        public void Attach(Transform parent)
-        {
-            transform.SetParent(parent);
-            gameObject.SetActive(true);
-        }
-
-        public void Detach()
-        {
-            gameObject.SetActive(false);
-            transform.SetParent(null);
-        }
 
         public void Listen(string name, Sprite icon, Action onVideo, Action onLockpick)
         {

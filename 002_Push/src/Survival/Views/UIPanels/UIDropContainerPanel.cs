@@ -13,7 +13,7 @@ using Zenject;
 namespace Survival.Views.UIPanels
 {
     /// <summary>The open container's panel: its loot in cells, name, icon, take-all and double buttons.</summary>
-    public class UIDropContainerPanel : MonoBehaviour
+    public class UIDropContainerPanel : UIBackpackPanel
     {
         [Inject] private LocalizationManager _localization;
         [SerializeField] private UIDropContainerCell[] _cells;
@@ -27,18 +27,6 @@ namespace Survival.Views.UIPanels
         private Action<int, IStorage> _onClick;
         private Action<int, IStorage> _onDrag;
         private UIDragItem _dragItem;
-
-        public void Attach(Transform parent)
-        {
-            transform.SetParent(parent);
-            gameObject.SetActive(true);
-        }
-
-        public void Detach()
-        {
-            gameObject.SetActive(false);
-            transform.SetParent(null);
-        }
 
         public void Set(Storage storage)
         {
