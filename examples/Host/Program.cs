@@ -1,4 +1,4 @@
-using System;
+using System.Linq;
 using UnityEngine;
 
 namespace Host
@@ -10,7 +10,9 @@ namespace Host
         {
             var seconds = args.Length > 0 ? float.Parse(args[0]) : 10f;
             Debug.Log($"[Host] loading the scene of {Application.productName}");
-            GameScene.Load();
+            var scene = GameScene.Load();
+            foreach (var installer in scene.ScriptableObjectInstallers.Cast<Object>().Concat(scene.Installers))
+                Debug.Log($"[Host] installed {installer.GetType().Name} ({installer.name})");
             Player.RunFor(seconds);
             Debug.Log($"[Host] ran {seconds} s of frames");
             return 0;
