@@ -19,7 +19,6 @@ namespace UnityEngine
             ObjectCreationHandling = ObjectCreationHandling.Replace
         };
 
-        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
         public static void FromJsonOverwrite(string json, object target) => JsonConvert.PopulateObject(json, target, Settings);
 
         /// <summary>Public fields and [SerializeField] ones, as Unity serializes them.</summary>

@@ -114,7 +114,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -126,18 +125,16 @@ namespace UnityEngine
     {
         private static readonly BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        internal bool Invoke(string methodName, object value = null)
+        internal void Invoke(string methodName, object value = null)
         {
             for (var type = GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
             {
                 var method = type.GetMethods(Flags | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length <= 1);
                 if (method == null) continue;
-                var result = method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { value });
-                if (result is IEnumerator routine) StartCoroutine(routine);
-                return true;
+                method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { value });
+                return;
             }
-            return false;
         }
 
         public Coroutine StartCoroutine(string methodName, object value = null)
