@@ -1,11 +1,9 @@
 using System.Linq;
 using DefaultNamespace.InteractionObjects.Windows.WindowNoHaveItem;
 using DefaultNamespace.NewYear.Popup;
-using DropContainers;
 using ItemsPurchase;
 using ItemsPurchase.Signals;
 using Survival.Models;
-using Survival.Views.UIPanels;
 using Survival.Windows;
 using Things.Models;
 using UnityEngine;
@@ -30,7 +28,7 @@ namespace Tests
         private void TryRemoveStatus(int hunger, int thirst, System.Action onEnough) =>
             Resolve<TryRemoveStatus>().Fire(new ItemsPurchaseManager.StatusData { HValue = hunger, TValue = thirst, OnEnough = onEnough, Placement = "test" });
 
-        private ItemsPurchaseWithVideoManager.Data PurchaseWindow => Assert.IsType<ItemsPurchaseWithVideoManager>(TopWindow).Param;
+        private ItemsPurchaseWithVideoManager PurchaseWindow => Assert.IsType<ItemsPurchaseWithVideoManager>(TopWindow);
 
         [Fact]
         public void EnoughAlreadyRunsOnEnoughAtOnce()
@@ -47,14 +45,16 @@ namespace Tests
         {
             Inventory.Add(Item("Wood"), 2);
             TryRemove(("Wood", 5), ("Rope", 1));
-            Assert.Equal(3 * 2 + 1 * 3, PurchaseWindow.Cost);
-            Assert.Equal(new[] { ("Wood", 3), ("Rope", 1) }, PurchaseWindow.Items.Select(i => (i.Item.Uid.Uid, i.Amount)));
+            Assert.Equal(3 * 2 + 1 * 3, PurchaseWindow.Param.Cost);
+            Assert.Equal(new[] { ("Wood", 3), ("Rope", 1) }, PurchaseWindow.Param.Items.Select(i => (i.Item.Uid.Uid, i.Amount)));
 
             PlayerPrefs.SetInt("Dublons", 8);
             PurchaseWindow.OnCoins();
+            Assert.Null(TopWindow);
             Assert.Equal((8, 2, 0), (Dublons, Inventory.Count("Wood"), _enough));
 
             PlayerPrefs.SetInt("Dublons", 20);
+            TryRemove(("Wood", 5), ("Rope", 1));
             PurchaseWindow.OnCoins();
             Assert.Equal((11, 5, 1, 1), (Dublons, Inventory.Count("Wood"), Inventory.Count("Rope"), _enough));
         }
@@ -78,8 +78,10 @@ namespace Tests
             PurchaseWindow.OnVideo();
             Player.Frame();
             Assert.Equal((0, 0), (Inventory.Count("Rope"), _enough));
+            Assert.Null(TopWindow);
 
             obey.quiet.ShowApi.SetWatched(true);
+            TryRemove(("Rope", 2));
             PurchaseWindow.OnVideo();
             Player.Frame();
             Assert.Equal((2, 1), (Inventory.Count("Rope"), _enough));
@@ -96,17 +98,19 @@ namespace Tests
         [Fact]
         public void NewYearPacksAreHadForAVideoOrCoins()
         {
-            TryRemove(("NewYearBall", 1));
-            var window = Assert.IsType<NewYearItemPurchaseManager>(TopWindow).Param;
-            Assert.True(window.Android);
-            Assert.Equal(new[] { "0", "50", "120" }, window.Costs);
-            Assert.Equal(new[] { 5, 20, 60 }, window.Items.Select(i => i.Amount));
+            TryRemove(("NewYearBall", 10));
+            var window = Assert.IsType<NewYearItemPurchaseManager>(TopWindow);
+            Assert.True(window.Param.Android);
+            Assert.Equal(new[] { "0", "50", "120" }, window.Param.Costs);
+            Assert.Equal(new[] { 5, 20, 60 }, window.Param.Items.Select(i => i.Amount));
 
             window.OnButtons(0);
             Player.Frame();
+            Assert.Null(TopWindow);
             Assert.Equal(5, Inventory.Count("NewYearBall"));
             PlayerPrefs.SetInt("Dublons", 70);
-            window.OnButtons(1);
+            TryRemove(("NewYearBall", 10));
+            Assert.IsType<NewYearItemPurchaseManager>(TopWindow).OnButtons(1);
             Assert.Equal((25, 20), (Inventory.Count("NewYearBall"), Dublons));
             Assert.Equal(new[] { "Video", "Small" }, Log.Where(l => l.StartsWith("[Analytics] newyear_balls ")).Select(l => l.Substring(26)));
         }
@@ -119,8 +123,8 @@ namespace Tests
             TryRemove(("Wood", 1));
             var statusEnough = 0;
             TryRemoveStatus(50, 100, () => statusEnough++);
-            Assert.Equal(20 * 2 + 5 * 1, PurchaseWindow.Cost);
-            Assert.Equal(new[] { ("QuestCanned", 20), ("QuestBottle", 5) }, PurchaseWindow.Items.Select(i => (i.Item.Uid.Uid, i.Amount)));
+            Assert.Equal(20 * 2 + 5 * 1, PurchaseWindow.Param.Cost);
+            Assert.Equal(new[] { ("QuestCanned", 20), ("QuestBottle", 5) }, PurchaseWindow.Param.Items.Select(i => (i.Item.Uid.Uid, i.Amount)));
 
             PlayerPrefs.SetInt("Dublons", 100);
             PurchaseWindow.OnCoins();
@@ -131,26 +135,6 @@ namespace Tests
             PurchaseWindow.OnVideo();
             Player.Frame();
             Assert.Equal((60, 2), (status.Hunger.Value, statusEnough));
-        }
-
-        [Fact]
-        public void ALockpickBoughtForCoinsOrAVideoOpensTheLockedBox()
-        {
-            var closed = Resolve<UIDropContainerClosedPanel>();
-            PlayerPrefs.SetInt("Dublons", 15);
-            Tap(Place("Crate", TypeDropContainers.Close));
-            Press(closed, "_lockpick");
-            PurchaseWindow.OnCoins();
-            Assert.Equal((5, 0), (Dublons, Inventory.Count("Lockpick")));
-            Assert.Equal("DropContainer", BackpackPanel);
-            Assert.Equal(TypeDropContainers.Open, Containers.Current.TypeDropContainers);
-
-            Tap(Place("Crate", TypeDropContainers.Close));
-            Press(closed, "_lockpick");
-            PurchaseWindow.OnVideo();
-            Player.Frame();
-            Assert.Equal("DropContainer", BackpackPanel);
-            Assert.Equal(TypeDropContainers.Open, Containers.Current.TypeDropContainers);
         }
 
         [Fact]

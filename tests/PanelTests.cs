@@ -6,7 +6,6 @@ using DropContainers.Panels;
 using InteractableDescription.Views;
 using Acme.Gui.Signals;
 using Statistics.Signals;
-using Survival.Controllers;
 using Survival.Views.UIPanels;
 using Survival.Windows;
 using Things.Models;
@@ -65,23 +64,30 @@ namespace Tests
         }
 
         [Fact]
-        public void ItemsMoveBetweenLootAndInventoryByTheFilterAndEmptyLootClosesTheContainer()
+        public void ItemsMoveBetweenLootAndTheInventoryCellsByTheFilterAndEmptyLootClosesTheContainer()
         {
-            var selection = Resolve<SelectionManager>();
             var loot = OpenChest();
-            var first = loot[0].Thing;
+            var (first, second) = (loot[0].Thing, loot[1].Thing);
             Inventory.Add(Item("Cloth"), 1);
+            Inventory.Add(second, 1);
 
             Panel.OnCellClick(0);
-            selection.OnClick(0, Inventory);
+            Panel.OnInventoryCellClick(0);
             Assert.Same(first, loot[0].Thing);
             Panel.OnCellClick(0);
-            selection.OnClick(1, Inventory);
+            Panel.OnInventoryCellClick(2);
             Assert.Null(loot[0].Thing);
-            Assert.Same(first, Inventory.Cells[1].Thing);
-            Assert.Equal("", TextOf(Panel, "_cells[0]/_count"));
+            Assert.Same(first, Inventory.Cells[2].Thing);
+            Assert.Equal(("", Inventory.Cells[2].Quantity.ToString(), "1"),
+                (TextOf(Panel, "_cells[0]/_count"), TextOf(Panel, "_inventoryCells[2]/_count"), TextOf(Panel, "_inventoryCells[0]/_count")));
 
-            selection.OnClick(1, Inventory);
+            var quantity = loot[1].Quantity;
+            Panel.OnCellClick(1);
+            Panel.OnInventoryCellDrop(1);
+            Assert.Equal((null, quantity + 1), (loot[1].Thing, Inventory.Cells[1].Quantity));
+            Assert.Equal((quantity + 1).ToString(), TextOf(Panel, "_inventoryCells[1]/_count"));
+
+            Panel.OnInventoryCellClick(2);
             Panel.OnCellDrop(0);
             Assert.Null(loot[0].Thing);
 
@@ -89,16 +95,14 @@ namespace Tests
             back.Fire();
             Tap(GameObject.Find("Chest").GetComponent<DropContainerComponent>());
             Player.RunFor(1.1f);
-            Panel.OnCellClick(1);
-            selection.OnDrag(2, Inventory);
             Panel.OnCellClick(2);
-            selection.OnDrag(3, Inventory);
+            Panel.OnInventoryCellDrop(3);
             back.Fire();
             Assert.Null(GameObject.Find("Chest"));
         }
 
         [Fact]
-        public void LockedBoxOpensForAVideoOrALockpickAndAsksToBuyAMissingLockpick()
+        public void LockedBoxOpensForAVideoOrALockpickAndABoughtLockpickLeavesOnlyTheOpenPanel()
         {
             var closed = Resolve<UIDropContainerClosedPanel>();
             var back = Resolve<OnBack>();
@@ -117,11 +121,28 @@ namespace Tests
             Assert.Equal("DropContainer", BackpackPanel);
             back.Fire();
 
+            PlayerPrefs.SetInt("Dublons", 15);
+            foreach (var coins in new[] { true, false })
+            {
+                Tap(Place("Crate", TypeDropContainers.Close));
+                Press(closed, "_lockpick");
+                var purchase = Assert.IsType<ItemsPurchaseWithVideoManager>(TopWindow);
+                Assert.Equal(10, purchase.Param.Cost);
+                Assert.Equal(("Lockpick", 1), (purchase.Param.Items.Single().Item.Uid.Uid, purchase.Param.Items.Single().Amount));
+                if (coins) purchase.OnCoins(); else purchase.OnVideo();
+                Player.Frame();
+                Assert.Equal((TypeDropContainers.Open, "DropContainer", false),
+                    (Containers.Current.TypeDropContainers, BackpackPanel, closed.gameObject.activeSelf));
+                back.Fire();
+                Assert.Null(TopWindow);
+            }
+            Assert.Equal((5, 0), (PlayerPrefs.GetInt("Dublons"), Inventory.Count("Lockpick")));
+
             Tap(Place("Crate", TypeDropContainers.Close));
             Press(closed, "_lockpick");
-            var purchase = Assert.IsType<ItemsPurchaseWithVideoManager>(TopWindow).Param;
-            Assert.Equal(10, purchase.Cost);
-            Assert.Equal(("Lockpick", 1), (purchase.Items.Single().Item.Uid.Uid, purchase.Items.Single().Amount));
+            Assert.IsType<ItemsPurchaseWithVideoManager>(TopWindow).OnCoins();
+            Assert.Equal(("DropContainerClosed", TypeDropContainers.Close, 5),
+                (BackpackPanel, Containers.Current.TypeDropContainers, PlayerPrefs.GetInt("Dublons")));
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace Host
             context.ScriptableObjectInstallers.Add(Resources.Load<LocalPushSettingsInstaller>("LocalPushSettings"));
             context.Installers.Add(Prefab.Instantiate<MarketInstaller>());
             context.Installers.Add(Prefab.Instantiate<PushInstaller>());
-            context.Installers.Add(Prefab.Instantiate<DropContainersInstaller>(6));
+            context.Installers.Add(Prefab.Instantiate<DropContainersInstaller>(12));
             context.Installers.Add(Prefab.Instantiate<ItemsPurchase.ItemsPurchaseInstaller>());
             context.Run();
             return context;

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Acme.Gui.Signals;
 using Acme.Gui.Windows;
 using Things.Models;
 using UnityEngine;
+using Zenject;
 
 namespace DefaultNamespace.NewYear
 {
@@ -23,8 +25,13 @@ namespace DefaultNamespace.NewYear
 
 namespace DefaultNamespace.NewYear.Popup
 {
+    /// <summary>Offers the packs; the window closes when the player picks one, then the purchase goes on.</summary>
     public class NewYearItemPurchaseManager : Window<NewYearItemPurchaseManager.Data>
     {
+        [Inject] private OnBack _back;
+
+        public void OnButtons(int index) { _back.Fire(); Param.OnButtons(index); }
+
         public class Data
         {
             public bool Android;

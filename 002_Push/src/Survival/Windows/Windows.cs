@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Acme.Gui.Interfaces;
+using Acme.Gui.Signals;
 using Acme.Gui.Windows;
 using Things.Models;
 using DropContainers.Models;
 using UnityEngine;
+using Zenject;
 
 namespace Survival.Windows
 {
@@ -37,8 +39,14 @@ namespace Survival.Windows
         }
     }
 
+    /// <summary>Offers coins or a video; the window closes when the player picks one, then the purchase goes on.</summary>
     public class ItemsPurchaseWithVideoManager : Window<ItemsPurchaseWithVideoManager.Data>
     {
+        [Inject] private OnBack _back;
+
+        public void OnCoins() { _back.Fire(); Param.OnCoins(); }
+        public void OnVideo() { _back.Fire(); Param.OnVideo(); }
+
         public class Data
         {
             public int Cost;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Acme.Localization.Controllers;
+using Containers.Controllers;
 using Containers.Models;
 using DropContainers.Panels;
 using Survival.Models;
@@ -12,11 +13,13 @@ using Zenject;
 
 namespace Survival.Views.UIPanels
 {
-    /// <summary>The open container's panel: its loot in cells, name, icon, take-all and double buttons.</summary>
+    /// <summary>The open container's panel: its loot and the inventory in cells, name, icon, take-all and double buttons.</summary>
     public class UIDropContainerPanel : UIBackpackPanel
     {
         [Inject] private LocalizationManager _localization;
+        [Inject] private StackContainer _inventory;
         [SerializeField] private UIDropContainerCell[] _cells;
+        [SerializeField] private UIDropContainerCell[] _inventoryCells;
         [SerializeField] private Text _name;
         [SerializeField] private Image _icon;
         [SerializeField] private Text _doubleCost;
@@ -35,13 +38,19 @@ namespace Survival.Views.UIPanels
 
         public void Refresh()
         {
-            for (var i = 0; i < _cells.Length; i++)
+            Show(_cells, _storage);
+            Show(_inventoryCells, _inventory);
+        }
+
+        private void Show(UIDropContainerCell[] cells, IStorage storage)
+        {
+            for (var i = 0; i < cells.Length; i++)
             {
-                var cell = i < _storage.Cells.Length ? _storage.Cells[i] : null;
+                var cell = i < storage.Cells.Length ? storage.Cells[i] : null;
                 if (cell != null && cell.Thing != null)
-                    _cells[i].Set(cell, _localization.Get(cell.Thing.Uid.Uid, "Name"), Color.white);
+                    cells[i].Set(cell, _localization.Get(cell.Thing.Uid.Uid, "Name"), Color.white);
                 else
-                    _cells[i].Clear();
+                    cells[i].Clear();
             }
         }
 
@@ -78,6 +87,12 @@ namespace Survival.Views.UIPanels
 
         /// <summary>A drag that ends on a loot cell (the cell's drop event in the prefab).</summary>
         public void OnCellDrop(int index) => _onDrag?.Invoke(index, _storage);
+
+        /// <summary>A click on an inventory cell of the panel.</summary>
+        public void OnInventoryCellClick(int index) => _onClick?.Invoke(index, _inventory);
+
+        /// <summary>A drag that ends on an inventory cell of the panel.</summary>
+        public void OnInventoryCellDrop(int index) => _onDrag?.Invoke(index, _inventory);
 
         public void Unlisten()
         {
