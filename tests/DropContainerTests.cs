@@ -204,6 +204,10 @@ namespace Tests
             Assert.Equal(new[] { 0, 1, 2 }, commonCounts.OrderBy(c => c));
             Assert.Equal(new[] { 0, 1 }, specialCounts.OrderBy(c => c));
             Assert.Equal(4, model.Items.Count);
+
+            model.Items[2].Chance = 0;
+            model.MinCommon = 3;
+            Assert.Equal(new[] { "Wood", "Rope" }, model.GetEntries().Where(e => !e.Special).Select(e => e.Uid).OrderByDescending(u => u));
         }
     }
 }

@@ -78,9 +78,10 @@ namespace DropContainers.Models
                 for (int i = 0, l = items.Count; i < l; i++)
                     total += items[i].Chance;
 
-                // With no entries or zero total weight, the array keeps its default null slots.
+                // Rolling stops once no entry with weight is left; the slots it could not fill are
+                // cut off below.
                 if (items.Count > 0 && total > .0f)
-                    while (attempts > 0)
+                    while (attempts > 0 && items.Exists(e => e.Chance > .0f))
                     {
                         var r = UnityEngine.Random.Range(.0f, total);
                         var sum = .0f;
@@ -109,6 +110,7 @@ namespace DropContainers.Models
                         }
                     }
 
+                Array.Resize(ref result, n);
                 return result;
             }
         }

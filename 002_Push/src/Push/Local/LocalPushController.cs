@@ -32,7 +32,8 @@ namespace Push.Local
         /// </summary>
         public void SendPushInHour(int id, string title, string message, int hour)
         {
-            var delay = (hour - DateTime.Now.Hour) * 60 * 60 - DateTime.Now.Minute * 60 - DateTime.Now.Second;
+            var now = DateTime.Now;
+            var delay = (hour - now.Hour) * 60 * 60 - now.Minute * 60 - now.Second;
             if (delay < 0)
                 delay += 24 * 60 * 60;
             _provider.SendPush(id, title, message, delay, 0, 1);

@@ -201,9 +201,9 @@ namespace Survival.Windows.Panels
         private void OnCompleteVideo(Advertising.Enums.Result result)
         {
             if (result != Advertising.Enums.Result.Success) return;
-            // The video callback may arrive after the panel is gone, so it is checked before
-            // touching the view.
-            if (_view == null) return;
+            // The video callback may arrive after the window has closed the container, so that is
+            // checked before touching the view.
+            if (!_isWindowOpened) return;
             _view.ShowVideoButton(false);
             foreach (var cell in _current.ItemsToDrop.Cells)
             {
