@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Acme.Market;
 using Acme.Merchant;
 using UnityEngine;
@@ -78,6 +79,7 @@ namespace Tests
             var provider = Resolve<UnityIapProvider>();
             var events = new List<string>();
             provider.Listen(uid => events.Add("goods " + uid.Uid), uid => events.Add("subscription " + uid.Uid));
+            provider.Subscribe(Uid("vip_week"));
             provider.Initialize();
 
             provider.Buy(Uid("resources_buy_lockpick"), () => events.Add("return"), () => events.Add("fail"));
@@ -89,16 +91,26 @@ namespace Tests
             provider.Subscribe(Uid("vip_week"));
             Assert.Equal(new[] { "goods resources_buy_lockpick", "return", "subscription vip_week", "return" }, events);
             Assert.Contains("[IAP] confirmed com.game.lockpick", Log);
-            Assert.Contains(Log, line => line.StartsWith("[Analytics] af_purchase_USD_$0.01 af_currency=USD"));
+            Assert.Equal(2, Log.Count(line => line == "[Analytics] af_purchase_USD_$0.01 af_currency=USD, af_revenue=0.01, af_quantity=1"));
         }
 
         [Fact]
-        public void PurchaseOfAProductWithNoMarketUidStaysPending()
+        public void PurchasesThatNobodyAwaitsGoToTheirListenerOrStayPending()
         {
             var provider = Resolve<UnityIapProvider>();
             provider.Initialize();
-            var args = new PurchaseEventArgs(new UnityEngine.Purchasing.Product(new ProductDefinition("com.other.game", ProductType.Consumable)));
-            Assert.Equal(PurchaseProcessingResult.Pending, provider.ProcessPurchase(args));
+            PurchaseEventArgs Args(string id) => new PurchaseEventArgs(new UnityEngine.Purchasing.Product(new ProductDefinition(id, ProductType.Subscription)));
+            Assert.Equal(PurchaseProcessingResult.Pending, provider.ProcessPurchase(Args("com.other.game")));
+            Assert.Equal(PurchaseProcessingResult.Pending, provider.ProcessPurchase(Args("com.game.vip_week")));
+            UnityPurchasing.SetPaid("com.game.lockpick");
+            provider.Buy(Uid("resources_buy_lockpick"), null);
+
+            var events = new List<string>();
+            provider.Listen(uid => events.Add("goods " + uid.Uid), uid => events.Add("subscription " + uid.Uid));
+            Assert.Equal(PurchaseProcessingResult.Complete, provider.ProcessPurchase(Args("com.game.vip_week")));
+            Assert.Equal(PurchaseProcessingResult.Complete, provider.ProcessPurchase(Args("com.game.lockpick")));
+            Assert.Equal(new[] { "subscription vip_week", "goods resources_buy_lockpick" }, events);
+            Assert.Contains("[IAP] confirmed com.game.lockpick", Log);
         }
     }
 }

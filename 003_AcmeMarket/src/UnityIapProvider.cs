@@ -63,7 +63,7 @@ namespace Acme.Market
                 builder.AddProduct(uid.PlatformUid, goods.Consumable ? ProductType.Consumable : ProductType.NonConsumable);
             }
 
-            foreach (var subscription in _subscribtions.All)
+            foreach (var subscription in _subscribtions.All.Where(x => _uids.Get(x.Uid) != null))
                 builder.AddProduct(_uids.Get(subscription.Uid).PlatformUid, ProductType.Subscription);
 
             UnityPurchasing.Initialize(this, builder);
@@ -105,6 +105,7 @@ namespace Acme.Market
             {
                 if (marketUid.PlatformUid == uid)
                 {
+                    if (_onCompleteGoods == null) return PurchaseProcessingResult.Pending;
                     _onCompleteGoods(marketUid);
                     _awaitGoods.Remove(marketUid);
                     SendAnalytics(marketUid, args);
@@ -118,6 +119,7 @@ namespace Acme.Market
             {
                 if (marketUid.PlatformUid == uid)
                 {
+                    if (_onCompleteSubscribtion == null) return PurchaseProcessingResult.Pending;
                     _onCompleteSubscribtion(marketUid);
                     _awaitSubscribtions.Remove(marketUid);
                     SendAnalytics(marketUid, args);
@@ -129,8 +131,11 @@ namespace Acme.Market
             var marketUid2 = _uids.All.FirstOrDefault(x => x.PlatformUid == uid);
             if (marketUid2 != null)
             {
-                // Handle cross-session purchases.
-                _onCompleteGoods(marketUid2);
+                // Handle cross-session purchases. With no listener the purchase stays pending, and the
+                // store hands it again later.
+                var onComplete = _subscribtions.Get(marketUid2.Uid) != null ? _onCompleteSubscribtion : _onCompleteGoods;
+                if (onComplete == null) return PurchaseProcessingResult.Pending;
+                onComplete(marketUid2);
                 SendAnalytics(marketUid2, args);
                 if (_onReturn != null) _onReturn();
                 return PurchaseProcessingResult.Complete;
@@ -145,16 +150,16 @@ namespace Acme.Market
         {
             var good = _goods.Get(uid.Uid);
             var purchase = "{" +
-                            $"\"name\":\"{good.Uid}\"," +
+                            $"\"name\":\"{uid.Uid}\"," +
                             $"\"item\":\"{uid.PlatformUid}\"," +
-                            $"\"quantity\":\"{good.Reward[0].Amount}\"," +
+                            $"\"quantity\":\"{(good != null ? good.Reward[0].Amount : 1)}\"," +
                             $"\"cost\":\"{args.purchasedProduct.metadata.localizedPrice.ToString(CultureInfo.InvariantCulture)}\"" +
                             "}";
 
             var data = new Dictionary<string, object>
             {
                 { "af_currency", CurencyCode(uid) },
-                { "af_revenue", Price(uid) },
+                { "af_revenue", PriceDecimal(uid) },
                 { "af_quantity", "1" },
             };
             _analytics.Event($"af_purchase_{CurencyCode(uid)}_{Price(uid)}", data);
@@ -203,10 +208,10 @@ namespace Acme.Market
             if (IsInitialized)
             {
                 _onFail = onFail;
-                _awaitGoods.Add(uid);
                 var product = _storeController.products.WithID(uid.PlatformUid);
                 if (product != null && product.availableToPurchase)
                 {
+                    _awaitGoods.Add(uid);
                     _onReturn = onReturn;
                     _storeController.InitiatePurchase(product);
                 }
@@ -251,8 +256,9 @@ namespace Acme.Market
 
         public void Subscribe(MarketUid uid)
         {
+            var product = IsInitialized ? _storeController.products.WithID(uid.PlatformUid) : null;
+            if (product == null) return;
             _awaitSubscribtions.Add(uid);
-            var product = _storeController.products.WithID(uid.PlatformUid);
             _storeController.InitiatePurchase(product);
         }
 
