@@ -116,56 +116,56 @@ namespace Acme.Market
         }
 
         private Goods _buyGoods;
-        private Action<Goods, Response> _onWatchVedioSuccess;
+        private Action<Goods, Response> _onBuyComplete;
         public void Buy(Goods goods, Action<Goods, Response> onComplete)
         {
             _buyGoods = goods;
-            _onWatchVedioSuccess = onComplete;
-            int version = 0;
-            if (goods.Uid == "resources_buy_log") { version = 0; }
-            else if (goods.Uid == "resources_buy_thatch") { version = 1; }
-            else if (goods.Uid == "resources_buy_food1") { version = 2; }
-            else if (goods.Uid == "resources_buy_food2") { version = 3; }
-            else if (goods.Uid == "resources_buy_pack_raft") { version = 4; }
-            else if (goods.Uid == "resources_buy_pack_res") { version = 5; }
-            else if (goods.Uid == "resources_buy_pack_weapon") { version = 6; }
-            else if (goods.Uid == "resources_buy_pack_newres2") { version = 7; }
-            else if (goods.Uid == "resources_buy_pack_newres") { version = 8; }
-            else if (goods.Uid == "resources_buy_pack3") { version = 9; }
-            else if (goods.Uid == "resources_buy_plank") { version = 10; }
-            else if (goods.Uid == "resources_buy_rope") { version = 11; }
-            else if (goods.Uid == "resources_buy_lockpick") { version = 12; }
-            else if (goods.Uid == "resources_buy_pack_resclay") { version = 13; }
-            else if (goods.Uid == "resources_buy_thickfabric") { version = 14; }
-            else if (goods.Uid == "resources_buy_trash") { version = 15; }
-            else if (goods.Uid == "resources_buy_scrapmetal") { version = 16; }
-            else if (goods.Uid == "resources_buy_ore") { version = 17; }
-            else if (goods.Uid == "resources_buy_cloth") { version = 18; }
-            else if (goods.Uid == "resources_buy_brick") { version = 19; }
-            else if (goods.Uid == "resources_buy_plankthreated") { version = 20; }
-            else if (goods.Uid == "resources_buy_metalbar") { version = 21; }
-            else if (goods.Uid == "resources_buy_weapon1") { version = 22; }
-            else if (goods.Uid == "resources_buy_weapon2") { version = 23; }
-            else if (goods.Uid == "resources_buy_weaponpack1") { version = 24; }
-            else if (goods.Uid == "resources_buy_weaponpack2") { version = 25; }
-            else if (goods.Uid == "resources_buy_weaponpack3") { version = 26; }
-            else if (goods.Uid == "nuclear_coins_0050") { version = 27; }
-            else if (goods.Uid == "nuclear_coins_0125") { version = 28; }
-            else if (goods.Uid == "nuclear_coins_0250") { version = 29; }
-            else if (goods.Uid == "nuclear_coins_0500") { version = 30; }
-            else if (goods.Uid == "nuclear_coins_0875") { version = 31; }
-            else if (goods.Uid == "nuclear_coins_1250") { version = 32; }
-            else if (goods.Uid == "nuclear_coins_2500") { version = 33; }
-            else if (goods.Uid == "resources_buy_pack_food") { version = 34; }
-            else if (goods.Uid == "resources_buy_pack_resfind") { version = 35; }
-            else if (goods.Uid == "resources_buy_pack_fishing") { version = 36; }
-            else if (goods.Uid == "resources_buy_pack_explore") { version = 37; }
-            else if (goods.Uid == "traveler_set") { version = 38; }
-            else if (goods.Uid == "special_offer") { version = 39; }
-            else if (goods.Uid == "resources_buy_craftpack") { version = 40; }
-            else if (goods.Uid == "resources_buy_craftpack2") { version = 41; }
+            _onBuyComplete = onComplete;
+            int payId = 0;
+            if (goods.Uid == "resources_buy_log") { payId = 0; }
+            else if (goods.Uid == "resources_buy_thatch") { payId = 1; }
+            else if (goods.Uid == "resources_buy_food1") { payId = 2; }
+            else if (goods.Uid == "resources_buy_food2") { payId = 3; }
+            else if (goods.Uid == "resources_buy_pack_raft") { payId = 4; }
+            else if (goods.Uid == "resources_buy_pack_res") { payId = 5; }
+            else if (goods.Uid == "resources_buy_pack_weapon") { payId = 6; }
+            else if (goods.Uid == "resources_buy_pack_newres2") { payId = 7; }
+            else if (goods.Uid == "resources_buy_pack_newres") { payId = 8; }
+            else if (goods.Uid == "resources_buy_pack3") { payId = 9; }
+            else if (goods.Uid == "resources_buy_plank") { payId = 10; }
+            else if (goods.Uid == "resources_buy_rope") { payId = 11; }
+            else if (goods.Uid == "resources_buy_lockpick") { payId = 12; }
+            else if (goods.Uid == "resources_buy_pack_resclay") { payId = 13; }
+            else if (goods.Uid == "resources_buy_thickfabric") { payId = 14; }
+            else if (goods.Uid == "resources_buy_trash") { payId = 15; }
+            else if (goods.Uid == "resources_buy_scrapmetal") { payId = 16; }
+            else if (goods.Uid == "resources_buy_ore") { payId = 17; }
+            else if (goods.Uid == "resources_buy_cloth") { payId = 18; }
+            else if (goods.Uid == "resources_buy_brick") { payId = 19; }
+            else if (goods.Uid == "resources_buy_plankthreated") { payId = 20; }
+            else if (goods.Uid == "resources_buy_metalbar") { payId = 21; }
+            else if (goods.Uid == "resources_buy_weapon1") { payId = 22; }
+            else if (goods.Uid == "resources_buy_weapon2") { payId = 23; }
+            else if (goods.Uid == "resources_buy_weaponpack1") { payId = 24; }
+            else if (goods.Uid == "resources_buy_weaponpack2") { payId = 25; }
+            else if (goods.Uid == "resources_buy_weaponpack3") { payId = 26; }
+            else if (goods.Uid == "nuclear_coins_0050") { payId = 27; }
+            else if (goods.Uid == "nuclear_coins_0125") { payId = 28; }
+            else if (goods.Uid == "nuclear_coins_0250") { payId = 29; }
+            else if (goods.Uid == "nuclear_coins_0500") { payId = 30; }
+            else if (goods.Uid == "nuclear_coins_0875") { payId = 31; }
+            else if (goods.Uid == "nuclear_coins_1250") { payId = 32; }
+            else if (goods.Uid == "nuclear_coins_2500") { payId = 33; }
+            else if (goods.Uid == "resources_buy_pack_food") { payId = 34; }
+            else if (goods.Uid == "resources_buy_pack_resfind") { payId = 35; }
+            else if (goods.Uid == "resources_buy_pack_fishing") { payId = 36; }
+            else if (goods.Uid == "resources_buy_pack_explore") { payId = 37; }
+            else if (goods.Uid == "traveler_set") { payId = 38; }
+            else if (goods.Uid == "special_offer") { payId = 39; }
+            else if (goods.Uid == "resources_buy_craftpack") { payId = 40; }
+            else if (goods.Uid == "resources_buy_craftpack2") { payId = 41; }
 
-            Adunion4Unity.Instance.Pay(version);
+            Adunion4Unity.Instance.Pay(payId);
             AdPayCallback.Instance.SetCallback(OnPurchaseSuccess);
         }
 
@@ -309,7 +309,7 @@ namespace Acme.Market
 
         public void OnPurchaseSuccess(string skuId)
         {
-            if (_onWatchVedioSuccess != null) _onWatchVedioSuccess(_buyGoods, Response.Ok);
+            if (_onBuyComplete != null) _onBuyComplete(_buyGoods, Response.Ok);
         }
     }
 }

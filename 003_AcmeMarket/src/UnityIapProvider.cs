@@ -128,15 +128,15 @@ namespace Acme.Market
                 }
             }
 
-            var marketUid2 = _uids.All.FirstOrDefault(x => x.PlatformUid == uid);
-            if (marketUid2 != null)
+            var crossSessionUid = _uids.All.FirstOrDefault(x => x.PlatformUid == uid);
+            if (crossSessionUid != null)
             {
                 // Handle cross-session purchases. With no listener the purchase stays pending, and the
                 // store hands it again later.
-                var onComplete = _subscribtions.Get(marketUid2.Uid) != null ? _onCompleteSubscribtion : _onCompleteGoods;
+                var onComplete = _subscribtions.Get(crossSessionUid.Uid) != null ? _onCompleteSubscribtion : _onCompleteGoods;
                 if (onComplete == null) return PurchaseProcessingResult.Pending;
-                onComplete(marketUid2);
-                SendAnalytics(marketUid2, args);
+                onComplete(crossSessionUid);
+                SendAnalytics(crossSessionUid, args);
                 if (_onReturn != null) _onReturn();
                 return PurchaseProcessingResult.Complete;
             }
@@ -286,7 +286,7 @@ namespace Acme.Market
         {
             if (IsInitialized)
             {
-                if (uid.Price <= 0) return new decimal(0);
+                if (uid.Price <= 0) return decimal.Zero;
                 var product = _storeController.products.WithStoreSpecificID(uid.PlatformUid);
                 return product.metadata.localizedPrice;
             }
