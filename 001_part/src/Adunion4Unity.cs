@@ -159,8 +159,7 @@ public class Adunion4Unity
     {
         System.DateTime dtStart = new System.DateTime(1970, 1, 1);
         long dt = System.DateTime.Now.Ticks - dtStart.Ticks;
-        long fakeServerTime = dt / 10000000;
-        return fakeServerTime;
+        return dt / TimeSpan.TicksPerSecond;
     }
 
     public void Toast(string msg)

@@ -109,7 +109,7 @@ namespace ItemsPurchase
             {
                 int amountInMainInventory = _container.Count(ingredients[i].Thing.Uid);
                 int deltaAmount = ingredients[i].Amount - amountInMainInventory;
-                if ((deltaAmount) > 0)
+                if (deltaAmount > 0)
                 {
                     // A missing ingredient with zero cost cannot be bought, so an alert is shown
                     // and the request ends without calling OnEnough.
@@ -143,8 +143,7 @@ namespace ItemsPurchase
         private void OpenWindowItemPurchase(bool forStatus)
         {
             List<Ingredient> items = new List<Ingredient>(); 
-            bool isNewYear 
-                = false;
+            bool isNewYear = false;
             Item newYearItem = null;
             for (var i = 0; i < _iData.Ingredients.Length; i++)
             {
@@ -355,8 +354,7 @@ namespace ItemsPurchase
         /// </summary>
         private void OnEnough(Action onEnoughYes, int[] deltas, Ingredient[] ingredients)
         {
-            var cells 
-                = new List<Cell>();
+            var cells = new List<Cell>();
             for (var i = 0; i < deltas.Length; i++)
             {
                 if (deltas[i] == 0)

@@ -181,11 +181,9 @@ namespace Survival.Windows.Panels
         {
             // Only filled cells are sent, so an empty container still triggers the inventory add
             // and its close callbacks.
-            var cellsTemp = _current.ItemsToDrop.Cells.Where(c => c != null && c.Thing != null).ToArray();
-            
             _addItemGroup.Fire(new InventoryObserver.Data
             {
-                Cells = cellsTemp,
+                Cells = _current.ItemsToDrop.Cells.Where(c => c != null && c.Thing != null).ToArray(),
 
                 OnSpaceEnough = CloseWindow,
                 BufferedAction = CloseWindow,

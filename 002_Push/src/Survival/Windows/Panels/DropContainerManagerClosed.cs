@@ -79,7 +79,6 @@ namespace Survival.Windows.Panels
         {
             _view.Attach(parent);
             _current = _containerManager.Current;
-            // Never read in the shown code.
             _isEnoughToBreak = true;
         }
 
